@@ -5,11 +5,7 @@ using Android.App;
 using Android.Content;
 using Android.Graphics;
 using Android.OS;
-using Android.Support.V4.Widget;
-using Android.Sax;
-using Android.Support.V4.App;
 using Android.Support.V4.Content;
-using Android.Support.V4.Graphics.Drawable;
 using Android.Util;
 using Android.Widget;
 using Android.Views;
@@ -326,7 +322,7 @@ namespace MobileID
 
                             endToEndSeconds = oTimeSpan.Seconds % 60;
                             endToEndMinutes = oTimeSpan.Minutes % 60;
-                            endToEndHours = oTimeSpan.Hours;
+                            endToEndHours = (long)oTimeSpan.TotalHours;
 
                             //H-M-S formatting
                             if (endToEndHours > 0)
@@ -382,7 +378,7 @@ namespace MobileID
 
                             endToEndSeconds = oTimeSpan.Seconds % 60;
                             endToEndMinutes = oTimeSpan.Minutes % 60;
-                            endToEndHours = oTimeSpan.Hours;
+                            endToEndHours = (long)oTimeSpan.TotalHours;
 
                             //HR-MIN-SEC Formatting
                             if (endToEndHours > 0)
@@ -429,7 +425,7 @@ namespace MobileID
 
                             endToEndSeconds = oTimeSpan.Seconds % 60;
                             endToEndMinutes = oTimeSpan.Minutes % 60;
-                            endToEndHours = oTimeSpan.Hours;
+                            endToEndHours = (long)oTimeSpan.TotalHours;
 
                             //time stands in seconds,minutes,hours
                             //only show the largest applicable time range

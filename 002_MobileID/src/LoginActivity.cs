@@ -325,7 +325,7 @@ namespace MobileID
                     this.Finish();
                     return;
                 }
-                iRc = Common.readFile(m_sFP1FileNameWSQ, out m_oWSQ, out m_sLastError);
+                iRc = Common.readFile(m_sFP1FileNameWSQ, ref m_oWSQ, ref m_sLastError);
                 if (iRc != 0)
                 {
                     Common.makeAlert(this, Common.getAppName(this), m_sLastError);

@@ -7,13 +7,11 @@ using Android.Net;
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using Java.Net;
 using Java.Util;
 using Java.IO;
 using Scanner = Java.Util.Scanner;
 using File = Java.IO.File;
 using Exception = System.Exception;
-using Android.Net.Http;
 using Android.Views;
 
 namespace MobileID
@@ -313,9 +311,9 @@ namespace MobileID
                         scanner = new Java.Util.Scanner(sLine);
                         scanner.UseDelimiter(sTemp);
                         sKeyWord = scanner.Next().Trim().ToUpper();
-                        // The substring length comes from the trimmed, uppercased key. A key with
-                        // leading spaces therefore shifts the cut point.
-                        sOriginalValue = sLine.Substring(sKeyWord.Length + 1).Trim();
+                        // The value is cut after the first colon, so a key with leading
+                        // spaces does not shift the cut point.
+                        sOriginalValue = sLine.Substring(sLine.IndexOf(sTemp) + 1).Trim();
                         // sValue is uppercased for flag comparisons. Free-text settings use
                         // sOriginalValue to keep their case.
                         sValue = sOriginalValue.ToUpper();

@@ -4,7 +4,6 @@ using Android.OS;
 using Android.Widget;
 using Android.Net;
 using System;
-using Java.Net;
 using Java.Util;
 using Scanner = Java.Util.Scanner;
 using Android.Provider;

@@ -23,7 +23,6 @@ using Scanner = Java.Util.Scanner;
 using System.Text.RegularExpressions;
 
 using Com.Quarobex.Ibscanultimate;
-using ZXing.Mobile;  // ZXingNetMobile nuget
 
 
 namespace MobileID
@@ -346,12 +345,12 @@ namespace MobileID
                                 DateTime d = oTransactionFR.getDTResponse();
                                 TimeSpan t = d.Subtract(oTransactionFR.getDTSendStart());
 
-                                // Only the Hours component of the TimeSpan is used, not
-                                // TotalHours, so a gap of a day or more loses the whole days. For
-                                // example, 25h 3m 10s shows as "1 hour 3 minute(s)".
+                                // The whole hours (TotalHours) are used, so a gap of a day or
+                                // more keeps the days. For example, 25h 3m 10s shows as
+                                // "25 hours 3 minute(s)".
                                 seconds = t.Seconds % 60;
                                 minutes = t.Minutes % 60;
-                                hours = t.Hours;
+                                hours = (long)t.TotalHours;
                                 if (hours > 0)
                                 {
                                     if (hours == 1)
@@ -423,7 +422,7 @@ namespace MobileID
 
                                 seconds = t.Seconds % 60;
                                 minutes = t.Minutes % 60;
-                                hours = t.Hours;
+                                hours = (long)t.TotalHours;
                                 if (hours > 0)
                                 {
                                     if (hours == 1)
@@ -452,7 +451,7 @@ namespace MobileID
 
                                 seconds = t.Seconds % 60;
                                 minutes = t.Minutes % 60;
-                                hours = t.Hours;
+                                hours = (long)t.TotalHours;
                                 if (hours > 0)
                                 {
                                     if (hours == 1)

@@ -11,7 +11,6 @@ using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using Android.Hardware;
 using Android.Media;
 using Android.Net;
 using Android.Views.InputMethods;
@@ -21,13 +20,10 @@ using Android.Provider;
 
 using FPS;
 
-using EvolutionSubmitData;
 
 using Java.Interop;
 using Java.Util;
-using Java.Text;
 using Java.Lang;
-using Java.Util.Concurrent;
 using Java.IO;
 
 namespace MobileID

@@ -12,12 +12,6 @@ namespace MobileID
 
 		public static void UpdateIdValues()
 		{
-			global::EvolutionSubmitData.Resource.String.ApplicationName = global::MobileID.Resource.String.ApplicationName;
-			global::EvolutionSubmitData.Resource.String.Hello = global::MobileID.Resource.String.Hello;
-			global::FIO.Resource.String.ApplicationName = global::MobileID.Resource.String.ApplicationName;
-			global::FIO.Resource.String.Hello = global::MobileID.Resource.String.Hello;
-			global::FPS.Resource.String.ApplicationName = global::MobileID.Resource.String.ApplicationName;
-			global::FPS.Resource.String.Hello = global::MobileID.Resource.String.Hello;
 			global::MU.Resource.Id.btnCancel = global::MobileID.Resource.Id.btnCancel;
 			global::MU.Resource.Id.btnUpdate = global::MobileID.Resource.Id.btnUpdate;
 			global::MU.Resource.Id.infoLayout = global::MobileID.Resource.Id.infoLayout;
@@ -30,9 +24,6 @@ namespace MobileID
 			global::MU.Resource.String.promptuser_instructions = global::MobileID.Resource.String.promptuser_instructions;
 			global::MU.Resource.String.promptuser_update = global::MobileID.Resource.String.promptuser_update;
 			global::MU.Resource.Style.AppTheme = global::MobileID.Resource.Style.AppTheme;
-			global::ZXing.Mobile.Resource.Id.contentFrame = global::MobileID.Resource.Id.contentFrame;
-			global::ZXing.Mobile.Resource.Layout.zxingscanneractivitylayout = global::MobileID.Resource.Layout.zxingscanneractivitylayout;
-			global::ZXing.Mobile.Resource.Layout.zxingscannerfragmentlayout = global::MobileID.Resource.Layout.zxingscannerfragmentlayout;
 		}
 
 		public partial class Attribute
@@ -105,6 +96,24 @@ namespace MobileID
 			// aapt resource value: 0x7f070010
 			public const int white = 2131165200;
 			
+			// aapt resource value: 0x7f070012
+			public const int border = 2131165202;
+			
+			// aapt resource value: 0x7f070013
+			public const int br_name_evenrow = 2131165203;
+			
+			// aapt resource value: 0x7f070014
+			public const int ei_hit = 2131165204;
+			
+			// aapt resource value: 0x7f070015
+			public const int ei_nohit = 2131165205;
+			
+			// aapt resource value: 0x7f070016
+			public const int ei_possible = 2131165206;
+			
+			// aapt resource value: 0x7f070017
+			public const int sep_color = 2131165207;
+			
 			static Color()
 			{
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
@@ -159,6 +168,12 @@ namespace MobileID
 			
 			// aapt resource value: 0x7f02000d
 			public const int vmwnohit = 2130837517;
+			
+			// aapt resource value: 0x7f02000e
+			public const int NoPhoto = 2130837518;
+			
+			// aapt resource value: 0x7f02000f
+			public const int exclamation = 2130837519;
 			
 			static Drawable()
 			{
@@ -494,6 +509,102 @@ namespace MobileID
 			// aapt resource value: 0x7f09002a
 			public const int txtUsername = 2131296298;
 			
+			// aapt resource value: 0x7f09006b
+			public const int DialogButtonCancel = 2131296363;
+			
+			// aapt resource value: 0x7f09006c
+			public const int DialogButtonOK = 2131296364;
+			
+			// aapt resource value: 0x7f09006d
+			public const int TextView09 = 2131296365;
+			
+			// aapt resource value: 0x7f09006e
+			public const int imageViewShow = 2131296366;
+			
+			// aapt resource value: 0x7f09006f
+			public const int layoutColHeaders = 2131296367;
+			
+			// aapt resource value: 0x7f090070
+			public const int lblHitPhoto = 2131296368;
+			
+			// aapt resource value: 0x7f090071
+			public const int menuRefresh = 2131296369;
+			
+			// aapt resource value: 0x7f090072
+			public const int menuTimesClicked = 2131296370;
+			
+			// aapt resource value: 0x7f090073
+			public const int menuViewAllPhotos = 2131296371;
+			
+			// aapt resource value: 0x7f090074
+			public const int mniCaptureAssociation = 2131296372;
+			
+			// aapt resource value: 0x7f090075
+			public const int mniChangeURL = 2131296373;
+			
+			// aapt resource value: 0x7f090076
+			public const int mniDeviceInfo = 2131296374;
+			
+			// aapt resource value: 0x7f090077
+			public const int mniPasswordChange = 2131296375;
+			
+			// aapt resource value: 0x7f090078
+			public const int mniRFP = 2131296376;
+			
+			// aapt resource value: 0x7f090079
+			public const int mniResponseBeep = 2131296377;
+			
+			// aapt resource value: 0x7f09007a
+			public const int mniResponseVibrate = 2131296378;
+			
+			// aapt resource value: 0x7f09007b
+			public const int mniRetention = 2131296379;
+			
+			// aapt resource value: 0x7f09007c
+			public const int mniTestScanner = 2131296380;
+			
+			// aapt resource value: 0x7f09007d
+			public const int mnuDeviceInfo = 2131296381;
+			
+			// aapt resource value: 0x7f09007e
+			public const int mnuInfo = 2131296382;
+			
+			// aapt resource value: 0x7f09007f
+			public const int mnuReview = 2131296383;
+			
+			// aapt resource value: 0x7f090080
+			public const int mnuTestScanner = 2131296384;
+			
+			// aapt resource value: 0x7f090081
+			public const int mnuTransactionError = 2131296385;
+			
+			// aapt resource value: 0x7f090082
+			public const int mnuTransactionResend = 2131296386;
+			
+			// aapt resource value: 0x7f090083
+			public const int mnuView = 2131296387;
+			
+			// aapt resource value: 0x7f090084
+			public const int mnuViewPrints = 2131296388;
+			
+			// aapt resource value: 0x7f090085
+			public const int progressring = 2131296389;
+			
+			// aapt resource value: 0x7f090086
+			public const int tag_textblob = 2131296390;
+			
+			// aapt resource value: 0x7f090087
+			public const int tag_title = 2131296391;
+			
+			// aapt resource value: 0x7f090088
+			public const int txtAssociationDescription = 2131296392;
+			
+			// aapt resource value: 0x7f090089
+			public const int txtPrint1 = 2131296393;
+			
+			// aapt resource value: 0x7f09008a
+			public const int txtPrint2 = 2131296394;
+			
 			static Id()
 			{
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
@@ -579,6 +690,24 @@ namespace MobileID
 			// aapt resource value: 0x7f030017
 			public const int zxingscannerfragmentlayout = 2130903063;
 			
+			// aapt resource value: 0x7f030018
+			public const int activity_displayrecord = 2130903064;
+			
+			// aapt resource value: 0x7f030019
+			public const int frackdialog = 2130903065;
+			
+			// aapt resource value: 0x7f03001a
+			public const int layout_displayImage = 2130903066;
+			
+			// aapt resource value: 0x7f03001b
+			public const int main = 2130903067;
+			
+			// aapt resource value: 0x7f03001c
+			public const int passwordattemptsdialog = 2130903068;
+			
+			// aapt resource value: 0x7f03001d
+			public const int viewprints = 2130903069;
+			
 			static Layout()
 			{
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
@@ -609,6 +738,18 @@ namespace MobileID
 			// aapt resource value: 0x7f080005
 			public const int menu_text_blob = 2131230725;
 
+			// aapt resource value: 0x7f080006
+			public const int action_displayrecord = 2131230726;
+			
+			// aapt resource value: 0x7f080007
+			public const int login = 2131230727;
+			
+			// aapt resource value: 0x7f080008
+			public const int main = 2131230728;
+			
+			// aapt resource value: 0x7f080009
+			public const int main_contextmenu = 2131230729;
+			
 			static Menu()
 			{
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
@@ -973,6 +1114,9 @@ namespace MobileID
 			
 			// aapt resource value: 0x7f050008
 			public const int yes = 2131034120;
+			
+			// aapt resource value: 0x7f050075
+			public const int FPAppTitle = 2131034229;
 			
 			static String()
 			{

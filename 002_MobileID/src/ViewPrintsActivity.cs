@@ -11,8 +11,6 @@ using Java.IO;
 using Android.Runtime;
 using Android.Graphics;
 using Android.Provider;
-using ZXing.Mobile;
-using ZXing;
 
 
 namespace MobileID

@@ -1,0 +1,142 @@
+using System.IO;
+using Android.Host;
+using Xunit;
+
+namespace MobileID.Tests
+{
+    /// <summary>
+    /// The app's calls to the FPS, FIO and FRSU services (clsFPS, clsFIO, clsFRSU) against the
+    /// server stand-in, run through the host as a user would.
+    /// </summary>
+    public class ServerJobsTests
+    {
+        [Fact]
+        public void InitialisationRegistersANewDeviceThatStaysPendingUntilApproved()
+        {
+            using (TestApp app = new TestApp())
+            {
+                app.Settings.ScannerSerial = "1225-00999";
+                app.FirstRun();
+                Assert.Contains("Device Registration is pending.", app.Launch());
+                string devices = Path.Combine(app.ServerData, "devices.txt");
+                Assert.Contains("1225-00999|PENDING|MOBILE1|", File.ReadAllText(devices));
+                AndroidHost.Stop();
+                Assert.Contains("Device Registration is pending.", app.Launch());
+                AndroidHost.Stop();
+
+                File.WriteAllText(devices, File.ReadAllText(devices).Replace("1225-00999|PENDING", "1225-00999|APPROVED"));
+                Assert.Contains("activity LoginActivity", app.Launch());
+                Assert.Contains("activity MainActivity", app.Login());
+            }
+        }
+
+        [Fact]
+        public void LoginShowsTheServerErrorAndHandlesExpiredAndNearlyExpiredPasswords()
+        {
+            using (TestApp app = new TestApp())
+            {
+                app.FirstRun();
+                app.Launch();
+                Assert.Contains("field error txtPassword: Invalid username or password.", app.Login("OFFICER1", "wrong"));
+                Assert.Contains("activity PasswordChangeActivity", app.Login("OFFICER2", "Pass1234"));
+                AndroidHost.Stop();
+
+                app.Launch();
+                string screen = app.Login("OFFICER3", "Pass1234");
+                Assert.Contains("title: MobileID 1225-00100", screen);   // the per-device settings file wins
+                Assert.Contains("Your password will expire in 3 day(s).  Do you want to change your password now?", screen);
+                Assert.Contains("activity MainActivity", app.Run("dialog NO"));
+                AndroidHost.Stop();
+
+                app.Launch();
+                app.Login("OFFICER3", "Pass1234");
+                Assert.Contains("activity PasswordChangeActivity", app.Run("dialog YES"));
+            }
+        }
+
+        [Fact]
+        public void PasswordChangeRefusesBadInputThenLogsInWithTheNewPassword()
+        {
+            using (TestApp app = new TestApp())
+            {
+                app.FirstRun();
+                app.Launch();
+                app.Login("OFFICER2", "Pass1234");
+                app.Run("type txtUsername OFFICER2");
+                app.Run("type txtNewPassword New1");
+                app.Run("type txtNewPasswordConfirm New2");
+                Assert.Contains("field error txtNewPassword: Passwords entered do not match.", app.Run("click btnOK"));
+                app.Run("type txtOldPassword wrong");
+                app.Run("type txtNewPassword New1");
+                app.Run("type txtNewPasswordConfirm New1");
+                Assert.Contains("field error txtOldPassword: Invalid username or old password.", app.Run("click btnOK"));
+                app.Run("type txtOldPassword Pass1234");
+                app.Run("type txtNewPassword New1");
+                app.Run("type txtNewPasswordConfirm New1");
+                Assert.Contains("activity MainActivity", app.Run("click btnOK"));
+                AndroidHost.Stop();
+
+                app.Launch();
+                Assert.Contains("activity MainActivity", app.Login("OFFICER2", "New1"));
+            }
+        }
+
+        [Fact]
+        public void AFingerprintSearchMatchingARecordShowsItsHitsAndData()
+        {
+            using (TestApp app = TestApp.LoggedIn())
+            {
+                app.Run("click btnCaptureOneFP");
+                app.Run("finger " + TestApp.Sample("fio/FIOTestFinger2.bmp"));
+                app.Run("click btnCapture");
+                app.Run("click btnOK");
+                app.Run("finger " + TestApp.Sample("samples/finger_nomatch.bmp"));
+                app.Run("click btnCapture");
+                app.Run("click btnOK");
+                Assert.Matches(@"\[0\] \* 1 Hit.*\| 1 Hit.*\| DOE, JOHN", waitFor(app, "DOE, JOHN"));
+
+                string screen = app.Run("item 0");
+                Assert.Contains("Hit 1 of 2", screen);
+                Assert.Contains("TextView \"RISCResult\"", screen);
+                Assert.Contains("imgHitPhoto ImageView 64x64", screen);
+                screen = app.Run("click imgNext");
+                Assert.Contains("Hit 2 of 2", screen);
+                Assert.Contains("TextView \"FBIResult\"", screen);
+            }
+        }
+
+        [Fact]
+        public void AFaceSearchWithAReasonReturnsScoredCandidates()
+        {
+            using (TestApp app = new TestApp())
+            {
+                app.Setting("FR: ON");
+                app.Setting("FRSU URL: http://127.0.0.1:" + app.Server.Port + "/FRSU/FRSU.asmx");
+                app.FirstRun();
+                app.Launch();
+                app.Login();
+                app.Run("tab 1");
+                app.Run("click btnCaptureOneFR");
+                app.Run("select spinFRReason 2");
+                app.Run("click btnOK");
+                app.Run("camera " + TestApp.Sample("faces/f001.png"));
+                Assert.Contains("[0] * 2 Hits | DOE, JOHN", waitFor(app, "DOE, JOHN"));
+
+                string screen = app.Run("item 0");
+                Assert.Contains("Candidate 1 of 2", screen);
+                Assert.Contains("Score: 100", screen);
+                screen = app.Run("click imgNext");
+                Assert.Contains("txtName TextView \"DOE, JAMES\"", screen);
+                Assert.Matches("Score: [6-9][0-9]\\b", screen);
+            }
+        }
+
+        private static string waitFor(TestApp app, string text)
+        {
+            string screen = "";
+            for (int i = 0; i < 15 && !screen.Contains(text); i++)
+                screen = app.Run("wait 1");
+            return screen;
+        }
+    }
+}
