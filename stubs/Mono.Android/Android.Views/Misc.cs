@@ -25,7 +25,6 @@ namespace Android.Views
         readonly View m_oView;
         Animator.IAnimatorListener m_oListener;
         float? m_fAlpha;
-        bool m_bStarted;
 
         internal ViewPropertyAnimator(View view)
         {
@@ -37,10 +36,8 @@ namespace Android.Views
         public ViewPropertyAnimator Alpha(float value) { m_fAlpha = value; return this; }
         public ViewPropertyAnimator SetListener(Animator.IAnimatorListener listener) { m_oListener = listener; return this; }
 
-        public void Start()
+        void Start()
         {
-            if (m_bStarted) return;
-            m_bStarted = true;
             Animator oAnim = new Animator();
             if (m_oListener != null) m_oListener.OnAnimationStart(oAnim);
             if (m_fAlpha.HasValue) m_oView.Alpha = m_fAlpha.Value;
@@ -53,9 +50,6 @@ namespace Android.Views
         readonly Context m_oContext;
         internal LayoutInflater(Context context) { m_oContext = context; }
 
-        public static LayoutInflater From(Context context) { return new LayoutInflater(context); }
-
-        public View Inflate(int resource, ViewGroup root) { return Inflate(resource, root, root != null); }
         public View Inflate(int resource, ViewGroup root, bool attachToRoot)
         {
             View v = HostResources.InflateLayout(m_oContext, resource);

@@ -119,5 +119,5 @@ namespace Android.Views
     }
 
     [Flags]
-    public enum GravityFlags { NoGravity = 0, Top = 48, Bottom = 80, Left = 3, Right = 5, CenterVertical = 16, CenterHorizontal = 1, Center = 17, Start = 8388611, End = 8388613 }
+    public enum GravityFlags { NoGravity = 0, Left = 3, Right = 5, Center = 17 }
 }

@@ -1,22 +1,9 @@
 // Stands in for Android's android.widget views (TextView, EditText, Button, CheckBox, ImageView, ProgressBar, layouts) and Toast.
 using System;
-using System.Collections.Generic;
 using Android.Content;
 using Android.Graphics;
 using Android.Host;
 using Android.Views;
-
-namespace Android.Text
-{
-    public partial class TextChangedEventArgs : EventArgs
-    {
-        public TextChangedEventArgs(IEnumerable<char> text, int start, int before, int after) { Text = text; Start = start; BeforeCount = before; AfterCount = after; }
-        public IEnumerable<char> Text { get; }
-        public int Start { get; }
-        public int BeforeCount { get; }
-        public int AfterCount { get; }
-    }
-}
 
 namespace Android.Views
 {
@@ -38,19 +25,9 @@ namespace Android.Widget
 
         public TextView(Context context) : base(context) { }
 
-        public event EventHandler<Android.Text.TextChangedEventArgs> TextChanged;
         public event EventHandler<EditorActionEventArgs> EditorAction { add { } remove { } }   // no IME here
 
-        public string Text
-        {
-            get { return m_sText; }
-            set
-            {
-                string sOld = m_sText;
-                m_sText = value ?? "";
-                if (TextChanged != null) TextChanged(this, new Android.Text.TextChangedEventArgs(m_sText, 0, sOld.Length, m_sText.Length));
-            }
-        }
+        public string Text { get { return m_sText; } set { m_sText = value ?? ""; } }
         public string Hint { get; set; }
         public float TextSize { get { return m_fSize; } set { m_fSize = value; m_bSizeSet = true; } }
         public GravityFlags Gravity { get; set; }
@@ -127,8 +104,7 @@ namespace Android.Widget
 
         public sealed partial class ScaleType : Java.Lang.Object
         {
-            public static readonly ScaleType FitCenter = new ScaleType(), FitXy = new ScaleType(), CenterCrop = new ScaleType(),
-                CenterInside = new ScaleType(), Center = new ScaleType(), Matrix = new ScaleType(), FitStart = new ScaleType(), FitEnd = new ScaleType();
+            public static readonly ScaleType FitCenter = new ScaleType();
         }
     }
 

@@ -32,12 +32,10 @@ namespace Android.Host
     {
         readonly BlockingCollection<Action> m_oQueue = new BlockingCollection<Action>();
         readonly Thread m_oThread;
-        readonly int m_iSession;
         int m_iBusy;
 
-        public UiLoop(int session)
+        public UiLoop()
         {
-            m_iSession = session;
             m_oThread = new Thread(Loop) { IsBackground = true, Name = "UI" };
             m_oThread.Start();
         }
@@ -55,7 +53,7 @@ namespace Android.Host
         {
             foreach (Action a in m_oQueue.GetConsumingEnumerable())
             {
-                try { if (AndroidHost.IsLive(m_iSession)) a(); }
+                try { a(); }
                 catch (Exception e) { AndroidHost.Crash(e); }
                 finally { Interlocked.Decrement(ref m_iBusy); }
             }
@@ -119,35 +117,38 @@ namespace Android.Host
             HostResources.Load(launcherActivity);
             lock (s_oEvents) s_oEvents.Clear();
             Platen = null;
-            s_oUi = new UiLoop(++s_iSession);
+            s_iSession++;
+            s_oUi = new UiLoop();
             s_bEnded = false;
             Post(() => StartActivity(null, new Intent(Application.Context, launcherActivity), -1));
             WaitIdle();
         }
 
-        // Ends the app (the activities are paused and destroyed) and its UI thread.
+        // Ends the app and its UI thread. The activities left (also those of an app that crashed or had its data
+        // cleared) are paused and destroyed, so their timers and tasks stop before the next Start.
         public static void Stop()
         {
             UiLoop oUi = s_oUi;
             if (oUi == null) return;
-            if (!s_bEnded)
-                oUi.Invoke(() =>
-                {
-                    List<Activity> oAll;
-                    lock (s_oStack) { oAll = new List<Activity>(s_oStack); oAll.Reverse(); }
-                    foreach (Activity a in oAll)
-                        try { a.OnPause(); a.OnStop(); a.OnDestroy(); } catch (Exception) { }
-                }, 5000);
+            bool bWasLive = !s_bEnded;
+            s_bEnded = true;
+            oUi.Invoke(() =>
+            {
+                List<Activity> oAll;
+                lock (s_oStack) { oAll = new List<Activity>(s_oStack); oAll.Reverse(); s_oStack.Clear(); }
+                foreach (Activity a in oAll)
+                    try { if (bWasLive) { a.OnPause(); a.OnStop(); } a.OnDestroy(); } catch (Exception) { }
+            }, 5000);
             End();
             s_iSession++;
             s_oUi = null;
+            PlatenChanged = null;
             oUi.Stop();
         }
 
         static void End()
         {
             s_bEnded = true;
-            lock (s_oStack) s_oStack.Clear();
             s_oPopup = null; s_oPopupOwner = null; s_oCameraCaller = null; s_oCameraIntent = null;
         }
 
@@ -167,10 +168,11 @@ namespace Android.Host
         }
 
         internal static void Post(Action action) { Post(s_iSession, action); }
+        // App work for the UI thread; dropped once its session has ended.
         internal static void Post(int session, Action action)
         {
             UiLoop oUi = s_oUi;
-            if (oUi != null && IsLive(session)) oUi.Post(action);
+            if (oUi != null && IsLive(session)) oUi.Post(() => { if (IsLive(session)) action(); });
         }
 
         internal static void BeginTask() { Interlocked.Increment(ref s_iTasks); }
@@ -355,14 +357,14 @@ namespace Android.Host
             catch (CommandException e)
             {
                 sb.Append("error: ").Append(e.Message).Append('\n');
-                s_oSettings.Output.Write(sb.ToString());
+                (s_oSettings.Output ?? TextWriter.Null).Write(sb.ToString());
                 return sb.ToString();
             }
             string sScreen = Screen();
             if (!s_bEnded) sb.Append(sScreen).Append(sExtra);
             lock (s_oEvents) { foreach (string s in s_oEvents) sb.Append(s).Append('\n'); s_oEvents.Clear(); }
             if (s_bEnded) sb.Append("app ended\n");
-            s_oSettings.Output.Write(sb.ToString());
+            (s_oSettings.Output ?? TextWriter.Null).Write(sb.ToString());
             return sb.ToString();
         }
 
@@ -396,7 +398,8 @@ namespace Android.Host
                         if (!File.Exists(oFiles[i])) throw new CommandException("no such file " + w[i + 1]);
                     }
                     Platen = oFiles;
-                    if (PlatenChanged != null) PlatenChanged();
+                    try { if (PlatenChanged != null) PlatenChanged(); }
+                    catch (Exception e) { Crash(e); }
                     return "";
             }
             string sResult = "";
@@ -441,6 +444,7 @@ namespace Android.Host
                     Need(w.Length >= 2, "type ID TEXT");
                     EditText e = Target<EditText>(a, sArg, "a text field");
                     int iAt = sLine.IndexOf(sArg, sLine.IndexOf(' ')) + sArg.Length;
+                    e.Error = null;    // typing clears a field error, as on Android
                     e.Text = iAt < sLine.Length ? sLine.Substring(iAt + 1) : "";
                     return "";
                 case "click":
