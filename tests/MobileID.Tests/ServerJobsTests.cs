@@ -99,6 +99,8 @@ namespace MobileID.Tests
                 Assert.Contains("Hit 1 of 2", screen);
                 Assert.Contains("TextView \"RISCResult\"", screen);
                 Assert.Contains("imgHitPhoto ImageView 64x64", screen);
+                Assert.Contains("Driving while suspended (2021)", app.Run("click Warrants"));
+                app.Run("back");
                 screen = app.Run("click imgNext");
                 Assert.Contains("Hit 2 of 2", screen);
                 Assert.Contains("TextView \"FBIResult\"", screen);

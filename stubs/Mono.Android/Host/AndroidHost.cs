@@ -421,6 +421,16 @@ namespace Android.Host
             return t;
         }
 
+        // A clickable view without an id (a row the code built), named by its first text.
+        static View Labelled(Activity a, string sText)
+        {
+            foreach (View v in Visible(a))
+                if (v.Clickable && v.Enabled)
+                    foreach (View t in Walk(v))
+                        if (t is TextView tv) { if (tv.Text == sText) return v; break; }
+            throw new CommandException("unknown id or clickable text " + sText);
+        }
+
         static ListView List(Activity a, string sArg, out int n)
         {
             ListView l = null;
@@ -448,8 +458,11 @@ namespace Android.Host
                     e.Text = iAt < sLine.Length ? sLine.Substring(iAt + 1) : "";
                     return "";
                 case "click":
-                    Need(w.Length == 2, "click ID");
-                    Target<View>(a, sArg, "a view").PerformClick();
+                    Need(w.Length >= 2, "click ID|TEXT");
+                    if (sArg != "list" && HostResources.Id("Id", sArg) == View.NoId)
+                        Labelled(a, sLine.Substring(sLine.IndexOf(' ') + 1).Trim()).PerformClick();
+                    else
+                        Target<View>(a, sArg, "a view").PerformClick();
                     return "";
                 case "touch":
                     Need(w.Length == 2, "touch ID");
