@@ -52,11 +52,9 @@ namespace Android.App
 
             public Builder SetTitle(string title) { m_oDialog.m_sTitle = title; return this; }
             public Builder SetMessage(string message) { m_oDialog.m_sMessage = message; return this; }
-            public Builder SetView(View view) { m_oDialog.m_oContent = view; return this; }
             public Builder SetCancelable(bool cancelable) { m_oDialog.m_bCancelable = cancelable; return this; }
             public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { return Button(0, text, handler); }
             public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { return Button(1, text, handler); }
-            public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) { return Button(2, text, handler); }
             public AlertDialog Create() { return m_oDialog; }
             public AlertDialog Show() { m_oDialog.Show(); return m_oDialog; }
 

@@ -315,22 +315,6 @@ namespace Android.Host
             return null;
         }
 
-        // The open dialog's view, else the activity's (reading views is not blocked by a dialog, unlike commands).
-        public static View FindView(string idName)
-        {
-            View r = null;
-            Activity a = Top;
-            int id = idName == "list" ? Android.Resource.Id.List : HostResources.Id("Id", idName);
-            if (a != null && id != View.NoId)
-                Ui(() =>
-                {
-                    Dialog d = TopDialog(a);
-                    foreach (View v in (d != null ? Walk(d.m_oContent) : new View[0]).Concat(Walk(a.m_oContent)))
-                        if (v.Id == id && v.IsShown()) { r = v; return; }
-                });
-            return r;
-        }
-
         static void Ui(Action a) { UiLoop oUi = s_oUi; if (oUi != null) oUi.Invoke(a, 30000); }
 
         public static string Screen()
