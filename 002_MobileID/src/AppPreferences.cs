@@ -126,14 +126,11 @@ namespace MobileID
         public string getRetention() { return getString(KEY_RETENTION, "10 Transactions"); }
         public void putRetention(string sValue) { putString(KEY_RETENTION, sValue); }
 
-        public bool getRegistrationChecked() { return getBool(KEY_REGISTRATIONCHECKED, false); }
         public void putRegistrationChecked(bool bValue) { putBool(KEY_REGISTRATIONCHECKED, bValue); }
 
-        public bool getDeviceInfoSubmitted() { return getBool(KEY_DEVICEINFOSUBMITTED, false); }
         public void putDeviceInfoSubmitted(bool bValue) { putBool(KEY_DEVICEINFOSUBMITTED, bValue); }
 
         // Two-character labels, e.g. "RI,LI".
-        public string getFingers() { return getString(KEY_FINGERS, "RI,LI"); }
         public void putFingers(string sValue) { putString(KEY_FINGERS, sValue); }
 
         public bool getDisplayYear() { return getBool(KEY_DISPLAYYEAR, false); }

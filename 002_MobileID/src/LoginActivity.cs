@@ -197,6 +197,7 @@ namespace MobileID
                     switch (m_oAppPreferences.getDeviceType())
                     {
                         case "Evolution":
+                        case "Evolution G2":
                             oIntent = new Intent(this, typeof(ScannerCaptureIBActivity));
                             oIntent.PutExtra("URL", m_sURL);
                             oIntent.PutExtra("AllowedFingers", "RI,LI");
@@ -281,6 +282,7 @@ namespace MobileID
                 switch (m_oAppPreferences.getDeviceType())
                 {
                     case "Evolution":
+                    case "Evolution G2":
                         oIntent = new Intent(this, typeof(ScannerCaptureIBActivity));
                         oIntent.PutExtra("URL", m_sURL);
                         oIntent.PutExtra("AllowedFingers", m_sUserAllowedFingers);

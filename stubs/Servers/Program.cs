@@ -4,7 +4,8 @@
 // a JSON object of the call's arguments (byte arrays as base64); the answer is a JSON object with
 // "Status" (0 = success, 1 = error), "Error" and the call's out values. All work is done from the
 // data folder, read again on each request; each data file explains its rows in its leading
-// comments (users, devices, result types, records, faces, RFPs, reviews, FRSU, FIO files).
+// comments, in faces/ and records/ the first file of the folder (users, devices, result types,
+// records, faces, RFPs, reviews, FRSU, FIO files).
 using System;
 using System.Collections.Generic;
 using System.IO;

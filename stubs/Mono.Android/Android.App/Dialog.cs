@@ -10,7 +10,6 @@ namespace Android.App
     {
         internal View m_oContent;
         internal string m_sTitle;
-        internal bool m_bCancelable = true;
 
         public Dialog(Context context) { Context = context; }
 
@@ -22,7 +21,6 @@ namespace Android.App
         public View FindViewById(int id) { return m_oContent == null ? null : m_oContent.FindViewById(id); }
         public T FindViewById<T>(int id) where T : View { return (T)FindViewById(id); }
         public void SetTitle(string title) { m_sTitle = title; }
-        public void SetCancelable(bool flag) { m_bCancelable = flag; }
 
         public void Show() { AndroidHost.ShowDialog(this); }
         public void Dismiss() { AndroidHost.DismissDialog(this); }
@@ -40,7 +38,7 @@ namespace Android.App
         // A button press: its handler, then the dialog closes.
         internal void Press(int index)
         {
-            if (m_oHandlers[index] != null) m_oHandlers[index](this, new DialogClickEventArgs(-1 - index));
+            if (m_oHandlers[index] != null) m_oHandlers[index](this, new DialogClickEventArgs());
             Dismiss();
         }
 
@@ -52,7 +50,6 @@ namespace Android.App
 
             public Builder SetTitle(string title) { m_oDialog.m_sTitle = title; return this; }
             public Builder SetMessage(string message) { m_oDialog.m_sMessage = message; return this; }
-            public Builder SetCancelable(bool cancelable) { m_oDialog.m_bCancelable = cancelable; return this; }
             public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { return Button(0, text, handler); }
             public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { return Button(1, text, handler); }
             public AlertDialog Create() { return m_oDialog; }
@@ -76,9 +73,5 @@ namespace Android.Content
         void Cancel();
     }
 
-    public partial class DialogClickEventArgs : EventArgs
-    {
-        public DialogClickEventArgs(int which) { Which = which; }
-        public int Which { get; }
-    }
+    public partial class DialogClickEventArgs : EventArgs { }
 }

@@ -510,7 +510,7 @@ namespace Android.Host
                 case "back":
                     Need(w.Length == 1, "back");
                     if (oPopup != null) oPopup.Dismiss();
-                    else if (oDialog != null) { if (oDialog.m_bCancelable) oDialog.Cancel(); }
+                    else if (oDialog != null) oDialog.Cancel();
                     else a.OnBackPressed();
                     return "";
                 case "dialog":
