@@ -3,24 +3,12 @@
 using System;
 using System.IO;
 using Android.Host;
-using Microsoft.Data.Sqlite;
 using Xunit;
 
 namespace MobileID.Tests
 {
     public class MainScreenTests
     {
-        private static void captureFP(TestApp app, string print)
-        {
-            app.Run("click btnCaptureOneFP");
-            for (int i = 0; i < 2; i++)
-            {
-                app.Run("finger " + TestApp.Sample(print));
-                app.Run("click btnCapture");
-                app.Run("click btnOK");
-            }
-        }
-
         [Fact]
         public void TabsSwitchListAndHeadersAndMarkTheOtherTabOnAResponse()
         {
@@ -35,7 +23,7 @@ namespace MobileID.Tests
                 Assert.Contains("layoutColHeaders LinearLayout: RISC | FBI | Name", screen);
 
                 Assert.Contains("layoutColHeaders LinearLayout: FR Result | Name", app.Run("tab 1"));
-                captureFP(app, "samples/finger_nomatch.bmp");
+                app.CaptureFP("samples/finger_nomatch.bmp");
                 app.Run("tab 1");
                 screen = app.Run("wait 5");
                 Assert.Contains("tabs: (@drawable/exclamation)   MobileID | *Face Rec", screen);
@@ -81,21 +69,13 @@ namespace MobileID.Tests
         {
             using (TestApp app = TestApp.LoggedIn())
             {
-                captureFP(app, "samples/finger_nomatch.bmp");
+                app.CaptureFP("samples/finger_nomatch.bmp");
                 Assert.Contains("[0] * No Hit", app.Run("wait 5"));
                 AndroidHost.Stop();
 
                 // The search was answered 25 h 3 min after it was sent: the send start is moved back.
-                using (SqliteConnection c = new SqliteConnection("Data Source=" + Path.Combine(app.DataDir, "databases", "MobileID.db") + ";Pooling=False"))
-                {
-                    c.Open();
-                    SqliteCommand cmd = c.CreateCommand();
-                    cmd.CommandText = "SELECT DTResponse FROM Transactions";
-                    DateTime dResponse = DateTime.Parse((string)cmd.ExecuteScalar());
-                    cmd.CommandText = "UPDATE Transactions SET DTSendStart = $d";
-                    cmd.Parameters.AddWithValue("$d", dResponse.AddHours(-25).AddMinutes(-3).ToString());
-                    cmd.ExecuteNonQuery();
-                }
+                DateTime dResponse = DateTime.Parse(app.Sql("MobileID.db", "SELECT DTResponse FROM Transactions"));
+                app.Sql("MobileID.db", "UPDATE Transactions SET DTSendStart = $0", dResponse.AddHours(-25).AddMinutes(-3).ToString());
 
                 app.Launch();
                 app.Login();

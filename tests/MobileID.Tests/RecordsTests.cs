@@ -1,37 +1,13 @@
 // The record list and its storage: rows newest first with their per-type state, kept over a
 // restart, swiped away from list and database; and the retention rule.
 using System;
-using System.IO;
 using Android.Host;
-using Microsoft.Data.Sqlite;
 using Xunit;
 
 namespace MobileID.Tests
 {
     public class RecordsTests
     {
-        private static void captureFP(TestApp app, string print)
-        {
-            app.Run("click btnCaptureOneFP");
-            for (int i = 0; i < 2; i++)
-            {
-                app.Run("finger " + TestApp.Sample(print));
-                app.Run("click btnCapture");
-                app.Run("click btnOK");
-            }
-        }
-
-        private static long sql(TestApp app, string db, string command)
-        {
-            using (SqliteConnection c = new SqliteConnection("Data Source=" + Path.Combine(app.DataDir, "databases", db) + ";Pooling=False"))
-            {
-                c.Open();
-                SqliteCommand cmd = c.CreateCommand();
-                cmd.CommandText = command;
-                return Convert.ToInt64(cmd.ExecuteScalar() ?? 0L);
-            }
-        }
-
         [Fact]
         public void RecordsListNewestFirstSurviveRestartAndSwipeDeletesFromListAndDatabase()
         {
@@ -43,8 +19,8 @@ namespace MobileID.Tests
                 app.Launch();
                 app.Login();
 
-                captureFP(app, "records/RISC/doe_john.print.bmp");
-                captureFP(app, "samples/finger_nomatch.bmp");
+                app.CaptureFP("records/RISC/doe_john.print.bmp");
+                app.CaptureFP("samples/finger_nomatch.bmp");
                 app.Run("click btnCaptureOneFR");
                 app.Run("select spinFRReason 1");
                 app.Run("click btnOK");
@@ -68,10 +44,10 @@ namespace MobileID.Tests
                 string swiped = app.Run("swipe 0");
                 Assert.Contains("list ListView 1 rows", swiped);
                 Assert.Contains("[0] * 1 Hit", swiped);
-                Assert.Equal(1, sql(app, "MobileID.db", "SELECT COUNT(*) FROM Transactions"));
+                Assert.Equal("1", app.Sql("MobileID.db", "SELECT COUNT(*) FROM Transactions"));
                 Assert.Contains("list ListView 0 rows", app.Run("swipe 0"));
-                Assert.Equal(1, sql(app, "MobileIDFR.db", "SELECT COUNT(*) FROM TransactionsFR"));
-                Assert.Equal(0, sql(app, "MobileID.db", "SELECT COUNT(*) FROM Transactions"));
+                Assert.Equal("1", app.Sql("MobileIDFR.db", "SELECT COUNT(*) FROM TransactionsFR"));
+                Assert.Equal("0", app.Sql("MobileID.db", "SELECT COUNT(*) FROM Transactions"));
             }
         }
 
@@ -83,17 +59,17 @@ namespace MobileID.Tests
                 app.Run("menu mniRetention");
                 app.Run("select spinRetention 2");
                 app.Run("click btnOK");
-                captureFP(app, "samples/finger_nomatch.bmp");
+                app.CaptureFP("samples/finger_nomatch.bmp");
                 app.Run("wait 4");
                 AndroidHost.Stop();
 
                 // 13 more copies of the record, then ages in PKID order: the newest (PKID 14) 1 hour
                 // old, the oldest 14 hours.
                 for (int i = 0; i < 13; i++)
-                    sql(app, "MobileID.db", "INSERT INTO Transactions (Key, SearchKey, Sent, Error, ErrorMsg, NewHit, DTCaptured, DTSendStart, DTSendComplete, DTResponse, DTResponseComplete, NumResultTypes, Pending, NumHits, NumPossibleHits, ResultTypeSuccess, ResultTypeErrorStr, ResponseComplete) " +
-                        "SELECT Key || '" + i + "', SearchKey, Sent, Error, ErrorMsg, NewHit, DTCaptured, DTSendStart, DTSendComplete, DTResponse, DTResponseComplete, NumResultTypes, Pending, NumHits, NumPossibleHits, ResultTypeSuccess, ResultTypeErrorStr, ResponseComplete FROM Transactions WHERE PKID = 1");
+                    app.Sql("MobileID.db", "INSERT INTO Transactions (Key, SearchKey, Sent, Error, ErrorMsg, NewHit, DTCaptured, DTSendStart, DTSendComplete, DTResponse, DTResponseComplete, NumResultTypes, Pending, NumHits, NumPossibleHits, ResultTypeSuccess, ResultTypeErrorStr, ResponseComplete) " +
+                        "SELECT Key || $0, SearchKey, Sent, Error, ErrorMsg, NewHit, DTCaptured, DTSendStart, DTSendComplete, DTResponse, DTResponseComplete, NumResultTypes, Pending, NumHits, NumPossibleHits, ResultTypeSuccess, ResultTypeErrorStr, ResponseComplete FROM Transactions WHERE PKID = 1", i);
                 for (int id = 1; id <= 14; id++)
-                    sql(app, "MobileID.db", "UPDATE Transactions SET DTCaptured = '" + DateTime.Now.AddHours(-(15 - id)).AddMinutes(1).ToString() + "' WHERE PKID = " + id);
+                    app.Sql("MobileID.db", "UPDATE Transactions SET DTCaptured = $0 WHERE PKID = $1", DateTime.Now.AddHours(-(15 - id)).AddMinutes(1).ToString(), id);
 
                 app.Launch();
                 Assert.Contains("list ListView 14 rows", app.Login());
@@ -102,14 +78,14 @@ namespace MobileID.Tests
                 app.Run("select spinRetention 1");
                 app.Run("click btnOK");
                 Assert.Contains("list ListView 10 rows", app.Run("wait 2"));
-                Assert.Equal(10, sql(app, "MobileID.db", "SELECT COUNT(*) FROM Transactions"));
-                Assert.Equal(5, sql(app, "MobileID.db", "SELECT MIN(PKID) FROM Transactions"));
+                Assert.Equal("10", app.Sql("MobileID.db", "SELECT COUNT(*) FROM Transactions"));
+                Assert.Equal("5", app.Sql("MobileID.db", "SELECT MIN(PKID) FROM Transactions"));
 
                 app.Run("menu mniRetention");
                 app.Run("select spinRetention 0");
                 app.Run("click btnOK");
                 Assert.Contains("list ListView 6 rows", app.Run("wait 2"));
-                Assert.Equal(9, sql(app, "MobileID.db", "SELECT MIN(PKID) FROM Transactions"));
+                Assert.Equal("9", app.Sql("MobileID.db", "SELECT MIN(PKID) FROM Transactions"));
             }
         }
     }

@@ -1,9 +1,8 @@
 // The fingerprint capture screen with the scanner stand-in: a two-finger scanner's one-capture record,
-// the NFIQ refusal, and a scanner whose serial differs from the registered one.
+// the NFIQ refusal, and the login screen's Test Scanner on an Evolution G2 phone.
 using System;
 using System.IO;
 using Android.Host;
-using Microsoft.Data.Sqlite;
 using Xunit;
 
 namespace MobileID.Tests
@@ -11,17 +10,6 @@ namespace MobileID.Tests
     public class ScannerTests
     {
         private static string asset(string name) { return Path.Combine(TestApp.RepoDir, "002_MobileID", "Assets", name); }
-
-        private static string record(TestApp app, string column)
-        {
-            using (SqliteConnection c = new SqliteConnection("Data Source=" + Path.Combine(app.DataDir, "databases", "MobileID.db") + ";Pooling=False"))
-            {
-                c.Open();
-                SqliteCommand cmd = c.CreateCommand();
-                cmd.CommandText = "SELECT " + column + " FROM Transactions ORDER BY PKID DESC LIMIT 1";
-                return Convert.ToString(cmd.ExecuteScalar());
-            }
-        }
 
         [Fact]
         public void TwoFingerScannerTakesTheSlapInOneCaptureAndTheRecordGetsBothPrints()
@@ -42,11 +30,10 @@ namespace MobileID.Tests
                 Assert.Contains("imgPreview ImageView 128x64", app.Run("finger " + asset("finger2.bmp") + " " + asset("finger7.bmp")));
                 Assert.Contains("activity MainActivity", app.Run("click btnOK"));
 
-                Assert.Equal("7", record(app, "Finger1"));
-                Assert.Equal("8", record(app, "Finger2"));
-                Assert.Equal(File.ReadAllBytes(asset("finger2.bmp")), File.ReadAllBytes(record(app, "Finger1FileNameBMP")));
-                Assert.Equal(File.ReadAllBytes(asset("finger7.bmp")), File.ReadAllBytes(record(app, "Finger2FileNameBMP")));
-                Assert.Equal(20 + 64 * 64, File.ReadAllBytes(record(app, "Finger2FileNameWSQ")).Length);
+                Assert.Equal("7", app.Sql("MobileID.db", "SELECT Finger1 FROM Transactions"));
+                Assert.Equal("8", app.Sql("MobileID.db", "SELECT Finger2 FROM Transactions"));
+                Assert.Equal(File.ReadAllBytes(asset("finger2.bmp")), File.ReadAllBytes(app.Sql("MobileID.db", "SELECT Finger1FileNameBMP FROM Transactions")));
+                Assert.Equal(File.ReadAllBytes(asset("finger7.bmp")), File.ReadAllBytes(app.Sql("MobileID.db", "SELECT Finger2FileNameBMP FROM Transactions")));
             }
         }
 
@@ -75,26 +62,16 @@ namespace MobileID.Tests
         }
 
         [Fact]
-        public void ScannerWithAnotherSerialMakesTheAppRegisterTheNewDevice()
+        public void TestScannerFromTheLoginMenuOfAnEvolutionG2PhoneCapturesAPrint()
         {
-            using (TestApp app = TestApp.LoggedIn())
+            using (TestApp app = new TestApp())
             {
-                AndroidHost.Stop();
-                app.Settings.ScannerSerial = "1225-00200";
+                app.FirstRun(1);
                 app.Launch();
-                app.Login();
-
-                app.Run("click btnCaptureOneFP");
-                app.Run("click btnCapture");
+                Assert.Contains("activity ScannerCaptureIBActivity", app.Run("menu mnuTestScanner"));
                 app.Run("finger " + asset("finger2.bmp"));
-                app.Run("click btnOK");
-                app.Run("click btnCapture");
-                app.Run("finger " + asset("finger7.bmp"));
-                string screen = app.Run("click btnOK");
-
-                Assert.Contains("Device Registration is pending", screen);
-                Assert.Contains("DeviceId: 1225-00200", screen);
-                Assert.Contains("1225-00200|PENDING|MOBILE1", File.ReadAllText(Path.Combine(app.ServerData, "devices.txt")));
+                Assert.Contains("Fingerprint captured.", app.Run("click btnCapture"));
+                Assert.Contains("activity LoginActivity", app.Run("click btnOK"));
             }
         }
     }

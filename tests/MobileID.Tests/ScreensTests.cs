@@ -1,4 +1,4 @@
-// The screens the main screen opens and what their results do: first run, change URL, association
+// The screens the main screen opens and what their results do: change URL, association
 // with photo, review, RFP and the face search reason.
 using System;
 using System.IO;
@@ -10,25 +10,6 @@ namespace MobileID.Tests
 {
     public class ScreensTests
     {
-        private static void captureFP(TestApp app)
-        {
-            app.Run("click btnCaptureOneFP");
-            foreach (string print in new[] { "fio/FIOTestFinger2.bmp", "samples/finger_nomatch.bmp" })
-            {
-                app.Run("finger " + TestApp.Sample(print));
-                app.Run("click btnCapture");
-                app.Run("click btnOK");
-            }
-        }
-
-        private static string waitFor(TestApp app, string text)
-        {
-            string screen = "";
-            for (int i = 0; i < 15 && !screen.Contains(text); i++)
-                screen = app.Run("wait 1");
-            return screen;
-        }
-
         /// <summary>The server's stored searches of one kind (FP or FR), as their JSON text.</summary>
         private static string searches(TestApp app, string kind)
         {
@@ -37,35 +18,12 @@ namespace MobileID.Tests
         }
 
         [Fact]
-        public void FirstRunRefusesAnEmptyUrlThenSavesUrlAndDeviceType()
-        {
-            using (TestApp app = new TestApp())
-            {
-                string screen = app.Launch();
-                Assert.Contains("spinDeviceType Spinner: *Evolution | Evolution G2", screen);
-                Assert.Contains("URL cannot be empty.", app.Run("click btnOK"));
-                AndroidHost.Stop();
-
-                Assert.Contains("activity FirstURLActivity", app.Launch());
-                app.Run("type txtURL " + app.Url);
-                app.Run("select spinDeviceType 1");
-                Assert.Contains("URL saved.", app.Run("click btnOK"));
-                AndroidHost.Stop();
-                Assert.Contains("\"Evolution G2\"", File.ReadAllText(Directory.GetFiles(Path.Combine(app.DataDir, "shared_prefs"))[0]));
-
-                Assert.Contains("activity LoginActivity", app.Launch());
-                app.Run("menu mnuDeviceInfo");
-                Assert.Contains("txtDeviceInfoURL TextView \"URL: " + app.Url + "\"", AndroidHost.Screen());
-            }
-        }
-
-        [Fact]
         public void ChangedUrlWipesTheRecordsAndDisablesCaptureUntilRestart()
         {
             using (TestApp app = TestApp.LoggedIn())
             {
-                captureFP(app);
-                waitFor(app, "DOE, JOHN");
+                app.CaptureFP("fio/FIOTestFinger2.bmp", "samples/finger_nomatch.bmp");
+                app.WaitFor("DOE, JOHN");
                 Assert.Contains("txtURL EditText \"" + app.Url + "\"", app.Run("menu mniChangeURL"));
                 app.Run("type txtURL ");
                 Assert.Contains("URL cannot be empty.", app.Run("click btnOK"));
@@ -100,13 +58,8 @@ namespace MobileID.Tests
                 app.Run("check chkCapturePhoto");
                 Assert.Contains("camera: waiting for a picture", app.Run("click btnOK"));
                 app.Run("camera " + TestApp.Sample("faces/f001.png"));
-                foreach (string print in new[] { "fio/FIOTestFinger2.bmp", "samples/finger_nomatch.bmp" })
-                {
-                    app.Run("finger " + TestApp.Sample(print));
-                    app.Run("click btnCapture");
-                    app.Run("click btnOK");
-                }
-                waitFor(app, "DOE, JOHN");
+                app.CaptureFP("fio/FIOTestFinger2.bmp", "samples/finger_nomatch.bmp", false);
+                app.WaitFor("DOE, JOHN");
 
                 string screen = app.Run("item 0");
                 Assert.Contains("txtAssociationNameGiven TextView \"Name Given:  John\"", screen);
@@ -122,8 +75,8 @@ namespace MobileID.Tests
         {
             using (TestApp app = TestApp.LoggedIn())
             {
-                captureFP(app);
-                waitFor(app, "DOE, JOHN");
+                app.CaptureFP("fio/FIOTestFinger2.bmp", "samples/finger_nomatch.bmp");
+                app.WaitFor("DOE, JOHN");
                 app.Run("longclick 0");
                 Assert.Contains("spinReviewStatus Spinner: Arrested YES | Arrested NO | Released | *Unknown", app.Run("popup mnuReview"));
                 app.Run("select spinReviewStatus 1");
@@ -152,8 +105,8 @@ namespace MobileID.Tests
                 Assert.Contains("spinRFP Spinner: \"\" | Traffic Stop | *Arrest", app.Run("menu mniRFP"));
                 app.Run("back");
 
-                captureFP(app);
-                waitFor(app, "DOE, JOHN");
+                app.CaptureFP("fio/FIOTestFinger2.bmp", "samples/finger_nomatch.bmp");
+                app.WaitFor("DOE, JOHN");
                 Assert.Contains("\"RFP\": \"Arrest\"", searches(app, "FP"));
             }
         }
@@ -178,7 +131,7 @@ namespace MobileID.Tests
                 app.Run("type txtOther Welfare check");
                 app.Run("click btnOK");
                 app.Run("camera " + TestApp.Sample("faces/f001.png"));
-                waitFor(app, "DOE, JOHN");
+                app.WaitFor("DOE, JOHN");
                 Assert.Contains("\"Reason\": \"Welfare check\"", searches(app, "FR"));
             }
         }

@@ -11,22 +11,50 @@ namespace MobileID.Tests
     public class ServerJobsTests
     {
         [Fact]
-        public void InitialisationRegistersANewDeviceThatStaysPendingUntilApproved()
+        public void ANewScannerSerialRegistersTheDeviceWhichStaysPendingUntilApproved()
         {
-            using (TestApp app = new TestApp())
+            using (TestApp app = TestApp.LoggedIn())
             {
-                app.Settings.ScannerSerial = "1225-00999";
-                app.FirstRun();
-                Assert.Contains("Device Registration is pending.", app.Launch());
+                AndroidHost.Stop();
+                app.Settings.ScannerSerial = "1225-00200";
+                app.Launch();
+                app.Login();
+                string screen = app.CaptureFP("fio/FIOTestFinger2.bmp", "samples/finger_nomatch.bmp");
+                Assert.Contains("Device Registration is pending.", screen);
+                Assert.Contains("DeviceId: 1225-00200", screen);
                 string devices = Path.Combine(app.ServerData, "devices.txt");
-                Assert.Contains("1225-00999|PENDING|MOBILE1|", File.ReadAllText(devices));
+                Assert.Contains("1225-00200|PENDING|MOBILE1|", File.ReadAllText(devices));
                 AndroidHost.Stop();
                 Assert.Contains("Device Registration is pending.", app.Launch());
                 AndroidHost.Stop();
 
-                File.WriteAllText(devices, File.ReadAllText(devices).Replace("1225-00999|PENDING", "1225-00999|APPROVED"));
+                File.WriteAllText(devices, File.ReadAllText(devices).Replace("1225-00200|PENDING", "1225-00200|APPROVED"));
                 Assert.Contains("activity LoginActivity", app.Launch());
                 Assert.Contains("activity MainActivity", app.Login());
+            }
+        }
+
+        [Fact]
+        public void LoginByFingerVerifiesTheEnrolledFingerRefusesAnotherAndEnrollsAUserWithNone()
+        {
+            using (TestApp app = new TestApp())
+            {
+                app.Setting("Require User Finger: ON");
+                app.Setting("Allow User Finger Enroll: ON");
+                app.FirstRun();
+                app.Launch();
+                Assert.Contains("activity MainActivity", fingerLogin(app, "OFFICER1", "samples/officer1_finger2.bmp"));
+                AndroidHost.Stop();
+
+                app.Launch();
+                Assert.Contains("field error txtPassword: User finger not verified.  Login failed.", fingerLogin(app, "OFFICER1", "samples/finger_nomatch.bmp"));
+                Assert.Contains("btnEnrollFinger Button \"Enroll Finger\"", fingerLogin(app, "OFFICER3", "samples/finger_nomatch.bmp"));
+                Assert.Contains("activity MainActivity", app.Run("click btnEnrollFinger"));
+                Assert.True(File.Exists(Path.Combine(app.ServerData, "fingers", "OFFICER3.2.wsq")));
+                AndroidHost.Stop();
+
+                app.Launch();
+                Assert.Contains("activity MainActivity", fingerLogin(app, "OFFICER3", "samples/finger_nomatch.bmp"));
             }
         }
 
@@ -86,14 +114,8 @@ namespace MobileID.Tests
         {
             using (TestApp app = TestApp.LoggedIn())
             {
-                app.Run("click btnCaptureOneFP");
-                app.Run("finger " + TestApp.Sample("fio/FIOTestFinger2.bmp"));
-                app.Run("click btnCapture");
-                app.Run("click btnOK");
-                app.Run("finger " + TestApp.Sample("samples/finger_nomatch.bmp"));
-                app.Run("click btnCapture");
-                app.Run("click btnOK");
-                Assert.Matches(@"\[0\] \* 1 Hit.*\| 1 Hit.*\| DOE, JOHN", waitFor(app, "DOE, JOHN"));
+                app.CaptureFP("fio/FIOTestFinger2.bmp", "samples/finger_nomatch.bmp");
+                Assert.Matches(@"\[0\] \* 1 Hit.*\| 1 Hit.*\| DOE, JOHN", app.WaitFor("DOE, JOHN"));
 
                 string screen = app.Run("item 0");
                 Assert.Contains("Hit 1 of 2", screen);
@@ -122,7 +144,7 @@ namespace MobileID.Tests
                 app.Run("select spinFRReason 2");
                 app.Run("click btnOK");
                 app.Run("camera " + TestApp.Sample("faces/f001.png"));
-                Assert.Contains("[0] * 2 Hits | DOE, JOHN", waitFor(app, "DOE, JOHN"));
+                Assert.Contains("[0] * 2 Hits | DOE, JOHN", app.WaitFor("DOE, JOHN"));
 
                 string screen = app.Run("item 0");
                 Assert.Contains("Candidate 1 of 2", screen);
@@ -133,12 +155,13 @@ namespace MobileID.Tests
             }
         }
 
-        private static string waitFor(TestApp app, string text)
+        /// <summary>A sign-in with the finger the login screen asks for: the screen after the capture's OK.</summary>
+        private static string fingerLogin(TestApp app, string user, string print)
         {
-            string screen = "";
-            for (int i = 0; i < 15 && !screen.Contains(text); i++)
-                screen = app.Run("wait 1");
-            return screen;
+            app.Login(user);
+            app.Run("finger " + TestApp.Sample(print));
+            app.Run("click btnCapture");
+            return app.Run("click btnOK");
         }
     }
 }

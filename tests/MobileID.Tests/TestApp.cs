@@ -4,6 +4,7 @@ using System;
 using System.IO;
 using System.Runtime.CompilerServices;
 using Android.Host;
+using Microsoft.Data.Sqlite;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -42,12 +43,12 @@ namespace MobileID.Tests
 
         public string Run(string command) { return AndroidHost.Run(command); }
 
-        /// <summary>The first-run screen: URL and device type saved, then the app is closed.</summary>
-        public void FirstRun()
+        /// <summary>The first-run screen: URL and device type (0 Evolution, 1 Evolution G2) saved, then the app is closed.</summary>
+        public void FirstRun(int deviceType = 0)
         {
             Launch();
             Run("type txtURL " + Url);
-            Run("select spinDeviceType 0");
+            Run("select spinDeviceType " + deviceType);
             Run("click btnOK");
             Run("dialog OK");
             AndroidHost.Stop();
@@ -70,6 +71,47 @@ namespace MobileID.Tests
             app.Launch();
             app.Login();
             return app;
+        }
+
+        /// <summary>
+        /// Two fingers captured, one print each (one print given: the same for both), from the main
+        /// screen's Capture button, or on the capture screen already open; the screen after the last OK.
+        /// </summary>
+        public string CaptureFP(string print1, string print2 = null, bool open = true)
+        {
+            if (open)
+                Run("click btnCaptureOneFP");
+            string screen = "";
+            foreach (string print in new[] { print1, print2 ?? print1 })
+            {
+                Run("finger " + Sample(print));
+                Run("click btnCapture");
+                screen = Run("click btnOK");
+            }
+            return screen;
+        }
+
+        /// <summary>Lets time pass, a second at a time (15 at most), until the screen shows the text.</summary>
+        public string WaitFor(string text)
+        {
+            string screen = "";
+            for (int i = 0; i < 15 && !screen.Contains(text); i++)
+                screen = Run("wait 1");
+            return screen;
+        }
+
+        /// <summary>One SQL command on an app database, values bound to $0, $1, ...: the first column of the first row, as text.</summary>
+        public string Sql(string db, string command, params object[] values)
+        {
+            using (SqliteConnection c = new SqliteConnection("Data Source=" + Path.Combine(DataDir, "databases", db) + ";Pooling=False"))
+            {
+                c.Open();
+                SqliteCommand cmd = c.CreateCommand();
+                cmd.CommandText = command;
+                for (int i = 0; i < values.Length; i++)
+                    cmd.Parameters.AddWithValue("$" + i, values[i]);
+                return Convert.ToString(cmd.ExecuteScalar());
+            }
         }
 
         public void Dispose()
