@@ -545,7 +545,7 @@ namespace MobileID
         {
             // Cancel(true) stops an earlier load so its result is not applied over the hit now
             // being requested. A cancelled AsyncTask gets OnCancelled instead of OnPostExecute,
-            // and OnCancelled clears the reference.
+            // and OnCancelled clears the reference only while it still names that load.
             if (m_oDisplayHitTask != null)
             {
                 m_oDisplayHitTask.Cancel(true);
@@ -930,6 +930,7 @@ namespace MobileID
 
                 string sPrompt = "";
                 string sData = "";
+                byte[] oImage = null;
                 int iStatus = 0;
 
                 try
@@ -977,6 +978,7 @@ namespace MobileID
                             return iStatus;
                         }
 
+                        m_oActivity.m_sName = "";
                         if (!m_oActivity.m_bNoCJISData)
                         {
                             // The displayed name comes from the row whose prompt is "Name" or
@@ -1000,13 +1002,18 @@ namespace MobileID
                         // m_oImage.
                         if (!m_oActivity.m_bImageDone)
                         {
-                            iStatus = oFPS.SearchResultThumbnailReturn(m_oActivity.m_oTransaction.getSearchKey(), m_oActivity.m_iHitId, ref m_oActivity.m_oImage);
+                            iStatus = oFPS.SearchResultThumbnailReturn(m_oActivity.m_oTransaction.getSearchKey(), m_oActivity.m_iHitId, ref oImage);
                             if (iStatus != 0)
                             {
                                 m_oActivity.m_sLastError = "Search Result Image Return Error: " + oFPS.LastError();
                                 return iStatus;
                             }
-                            m_oActivity.m_bImageDone = true;
+                            // A load cancelled by Next or Prev keeps the image of its own hit out.
+                            if (!IsCancelled)
+                            {
+                                m_oActivity.m_oImage = oImage;
+                                m_oActivity.m_bImageDone = true;
+                            }
                         }
                     }
                 }
@@ -1063,6 +1070,7 @@ namespace MobileID
                             return iStatus;
                         }
 
+                        m_oActivity.m_sName = "";
                         if (!m_oActivity.m_bNoCJISData)
                         {
                             for (int i = 0; i < m_oActivity.m_iNumDataItems; i++)
@@ -1106,12 +1114,13 @@ namespace MobileID
             }
 
             /// <summary>
-            /// Only the reference is cleared; the views are left for the load that replaced this
-            /// one.
+            /// Only the reference is cleared, and only while it still names this load; the views are
+            /// left for the load that replaced this one.
             /// </summary>
             protected override void OnCancelled()
             {
-                m_oActivity.m_oDisplayHitTask = null;
+                if (m_oActivity.m_oDisplayHitTask == this)
+                    m_oActivity.m_oDisplayHitTask = null;
             }
 
         }

@@ -241,6 +241,7 @@ namespace MobileID
         public void btnSignIn_Click(View view)
         {
             int iRc = 0;
+            m_bRequireUserFinger = Intent.GetBooleanExtra("RequireUserFinger", false);
             if (m_txtUsername.Text.ToString().Trim().Equals("TESTANOFP", StringComparison.OrdinalIgnoreCase) || m_txtUsername.Text.ToString().Trim().Equals("TESTBBNOFP", StringComparison.OrdinalIgnoreCase) || m_txtUsername.Text.ToString().Trim().Equals("TESTCCCNOFP", StringComparison.OrdinalIgnoreCase))
             {
                 m_bRequireUserFinger = false;
@@ -348,8 +349,8 @@ namespace MobileID
 
             if (m_bClearError)
             {
-                m_txtUsername.SetError("", null);
-                m_txtPassword.SetError("", null);
+                m_txtUsername.SetError(null, null);
+                m_txtPassword.SetError(null, null);
                 m_bClearError = false;
             }
 
@@ -397,6 +398,7 @@ namespace MobileID
             {
                 int iRc = 0;
 
+                m_oActivity.m_bPromptToEnrollFinger = false;
                 if (m_oActivity.m_sUsername.Equals("TRAIN", StringComparison.OrdinalIgnoreCase))
                 {
                     if (m_oActivity.m_sPassword.Equals("TRAIN", StringComparison.OrdinalIgnoreCase))
@@ -405,6 +407,7 @@ namespace MobileID
                     }
                     else
                     {
+                        m_oActivity.m_sLoginError = "Invalid password.  Login failed.";
                         return 1;
                     }
                 }
@@ -416,6 +419,7 @@ namespace MobileID
                     }
                     else
                     {
+                        m_oActivity.m_sLoginError = "Invalid password.  Login failed.";
                         return 1;
                     }
                 }
@@ -643,7 +647,7 @@ namespace MobileID
                 }
                 else
                 {
-                    if (!m_oActivity.m_bNoPassword)
+                    if (!m_oActivity.m_bNoPassword && !m_oActivity.m_bPasswordForEnrollOnly)
                     {
                         m_oActivity.m_bClearError = true;
                         m_oActivity.m_txtPassword.SetError(m_oActivity.m_sLoginError, null);

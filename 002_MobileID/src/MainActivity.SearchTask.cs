@@ -92,9 +92,9 @@ namespace MobileID
                         if (oTransaction.getSent() && !oTransaction.getResponseComplete() )
                         {
                             iRetVal = DoOneResponse(oTransaction);
+                            iCountPendingNew = oTransaction.getCountPending();
                             if (iRetVal == Common.ERROR_CODE_SUCCESS)
                             {
-                                iCountPendingNew = oTransaction.getCountPending();
                                 if( oTransaction.areAnyNotPending() && iCountPendingNew == 0 )
                                 {
                                     oTransaction.setResponseComplete( true );
@@ -152,9 +152,9 @@ namespace MobileID
                         if (oTransaction.getSent() && oTransaction.getPending() )
                         {
                             iRetVal = DoOneResponseFR(oTransaction);
+                            iCountPendingNew = oTransaction.getCountPending();
                             if (iRetVal == Common.ERROR_CODE_SUCCESS)
                             {
-                                iCountPendingNew = oTransaction.getCountPending();
                                 if (oTransaction.areAnyNotPending() && iCountPendingNew == 0)
                                 {
                                     oTransaction.setPending( false );

@@ -292,7 +292,7 @@ namespace MobileID
             // The long-press menu indexes the list that matches the current view. e.Position must
             // agree with the adapter currently bound to the ListView.
             m_lvTransactions.ItemLongClick += delegate(object sender, AdapterView.ItemLongClickEventArgs e) { 
-                PopupMenu menu = new PopupMenu(this, m_lvTransactions.GetChildAt(e.Position));
+                PopupMenu menu = new PopupMenu(this, e.View);
                 menu.Inflate(Resource.Menu.main_contextmenu);
                 menu.Menu.FindItem(Resource.Id.mnuReview).SetVisible((!m_oAppPreferences.getFRView()) && m_bReviewStatus);
                 menu.Menu.FindItem(Resource.Id.mnuViewPrints).SetVisible(!m_oAppPreferences.getFRView());
@@ -725,12 +725,14 @@ namespace MobileID
 
         /// <summary>
         /// Stopping the timer flag first keeps TimerProcess from starting a new SearchTask while
-        /// the running tasks are cancelled.
+        /// the running tasks are cancelled. The timer itself is disposed so that it stops firing.
         /// </summary>
         protected override void OnDestroy()
         {
             base.OnDestroy();
             StopTimer();
+            if( m_oTimer != null )
+                m_oTimer.Dispose();
             
             if( m_oMUTask != null )
                 m_oMUTask.Cancel( true );

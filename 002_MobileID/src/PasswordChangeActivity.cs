@@ -156,10 +156,10 @@ namespace MobileID
             // Reset errors.
             if (m_bClearError)
             {
-                m_txtUsername.SetError("", null);
-                m_txtOldPassword.SetError("", null);
-                m_txtNewPassword.SetError("", null);
-                m_txtNewPasswordConfirm.SetError("", null);
+                m_txtUsername.SetError(null, null);
+                m_txtOldPassword.SetError(null, null);
+                m_txtNewPassword.SetError(null, null);
+                m_txtNewPasswordConfirm.SetError(null, null);
                 m_bClearError = false;
             }
 

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Android.Host;
 using Xunit;
 
@@ -43,6 +44,10 @@ namespace MobileID.Tests
                 app.Setting("Allow User Finger Enroll: ON");
                 app.FirstRun();
                 app.Launch();
+                // A test user's sign-in skips the finger; the users after it, and a finger not
+                // enrolled, leave no trace on the next sign-in.
+                Assert.Contains("field error txtPassword: Invalid username or password.", app.Login("TESTANOFP", "wrong"));
+                Assert.Contains("btnEnrollFinger Button \"Enroll Finger\"", fingerLogin(app, "OFFICER3", "samples/finger_nomatch.bmp"));
                 Assert.Contains("activity MainActivity", fingerLogin(app, "OFFICER1", "samples/officer1_finger2.bmp"));
                 AndroidHost.Stop();
 
@@ -53,7 +58,10 @@ namespace MobileID.Tests
                 Assert.True(File.Exists(Path.Combine(app.ServerData, "fingers", "OFFICER3.2.wsq")));
                 AndroidHost.Stop();
 
+                // With the password asked only to enroll, a refused finger is told where it shows.
+                app.Setting("Password For Enroll Only: ON");
                 app.Launch();
+                Assert.Contains("txtInstructions TextView \"User finger not verified.  Login failed.\"", fingerLogin(app, "OFFICER1", "samples/finger_nomatch.bmp"));
                 Assert.Contains("activity MainActivity", fingerLogin(app, "OFFICER3", "samples/finger_nomatch.bmp"));
             }
         }
@@ -114,6 +122,9 @@ namespace MobileID.Tests
         {
             using (TestApp app = TestApp.LoggedIn())
             {
+                // The FBI record has no Name row: its hit shows no name of its own.
+                string fbi = Path.Combine(app.ServerData, "records", "FBI", "doe_john.txt");
+                File.WriteAllLines(fbi, File.ReadAllLines(fbi).Where(l => !l.StartsWith("Name|")));
                 app.CaptureFP("fio/FIOTestFinger2.bmp", "samples/finger_nomatch.bmp");
                 Assert.Matches(@"\[0\] \* 1 Hit.*\| 1 Hit.*\| DOE, JOHN", app.WaitFor("DOE, JOHN"));
 
@@ -126,6 +137,7 @@ namespace MobileID.Tests
                 screen = app.Run("click imgNext");
                 Assert.Contains("Hit 2 of 2", screen);
                 Assert.Contains("TextView \"FBIResult\"", screen);
+                Assert.Contains("txtName TextView \"Unknown\"", screen);
             }
         }
 
